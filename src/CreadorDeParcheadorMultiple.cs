@@ -16,8 +16,8 @@ namespace Dalrazo.Validaciones
         /// </summary>
         readonly IEnumerable<Disparador> disparadores;
         /// <summary>
-        /// This is kept but not used by Lanzan, so a multiple parcheador is built without the
-        /// recursive wrapper.
+        /// This is carried through Y, and Lanzan wraps the ParcheadorMultiple in
+        /// ParcheadorRecursivo only when it is set.
         /// </summary>
         readonly bool recursivo;
 
@@ -37,6 +37,7 @@ namespace Dalrazo.Validaciones
         /// Provee el generador de operaciones
         /// </summary>
         public Parcheador<TModelo> Lanzan(Func<TModelo, JsonPatchOperacion[], IEnumerable<JsonPatchOperacion>> p_generador)
-            => new (new ParcheadorMultiple<TModelo>(p_generador, disparadores.ToArray()));
+            => new (recursivo ? new ParcheadorRecursivo(new ParcheadorMultiple<TModelo>(p_generador, disparadores.ToArray()))
+                              : new ParcheadorMultiple<TModelo>(p_generador, disparadores.ToArray()));
     }
 }

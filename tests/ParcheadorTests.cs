@@ -107,5 +107,15 @@ namespace Dalrazo.Validaciones.Tests
 
             Assert.Equal(new[] { "Add /2", "Replace /total" }, Texto(parcheador.Parchea("m", Add("/1"))));
         }
+
+        [Fact]
+        public void RecursivoConVariosDisparadoresParcheaLosParchesGenerados()
+        {
+            var parcheador = Parcheador.Para<string>().Recursivo()
+                .Donde(Disparador.Add("/a/?")).Y(Disparador.Remove("/b/?"))
+                .Lanzan((m, ops) => ops[0].Path == "/a/1" ? new[] { Add("/a/2"), Remove("/b/2") } : new[] { Replace("/total") });
+
+            Assert.Equal(new[] { "Add /a/2", "Remove /b/2", "Replace /total" }, Texto(parcheador.Parchea("m", Remove("/b/1"), Add("/a/1"))));
+        }
     }
 }
