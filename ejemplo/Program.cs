@@ -20,7 +20,7 @@ namespace Dalrazo.Validaciones.Ejemplo
         public override string Ruta => "/Total";
         protected override IEnumerable<string> DameRutasDependientes(int[] p_indices) => Array.Empty<string>();
         protected override bool EsValorValido(Carrito p_modelo, int[] p_indices) => p_modelo.Total == p_modelo.Precios.Sum();
-        protected override bool AsignaValorValido(Carrito p_modelo, int[] p_indices)
+        protected override bool AsignaValorValido(ref Carrito p_modelo, int[] p_indices)
         {
             p_modelo.Total = p_modelo.Precios.Sum();
             return true;

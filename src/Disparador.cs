@@ -93,10 +93,10 @@ namespace Dalrazo.Validaciones
             if (p_operacion.Op != tipo) return false;
             // For Move and Copy, both From and Path must match their own patterns.
             if ((p_operacion.Op == TipoDeOperacion.Move || p_operacion.Op == TipoDeOperacion.Copy)
-                && !Regex.IsMatch(p_operacion.From, patron.Replace(origen.ToString(), "/\\d+"))) return false;
-            // The regex is not anchored, so "/lista/\d+" also matches "/app/lista/3/extra", and
-            // the characters of the pattern other than "/?" are read as regex syntax.
-            return Regex.IsMatch(p_operacion.Path, patron.Replace(ruta.ToString(), "/\\d+"));
+                && !Regex.IsMatch(p_operacion.From, $"^{patron.Replace(origen.ToString(), "/\\d+")}$")) return false;
+            // The regex is anchored, so "/lista/\d+" matches neither "/app/lista/3" nor "/lista/3/extra",
+            // and the characters of the pattern other than "/?" are read as regex syntax.
+            return Regex.IsMatch(p_operacion.Path, $"^{patron.Replace(ruta.ToString(), "/\\d+")}$");
         }
     }
 

@@ -238,17 +238,19 @@ namespace Dalrazo.Validaciones
             // Solo buscará dentro de las primeras operaciones
             int n = 0;
             ReadOnlySpan<JsonPatchOperacion> operaciones = p_operaciones.Slice(0, disparadores.Length);
+            var usadas = new bool[disparadores.Length];
             // After each match n resets to 0 and the next disparador scans the window from the
-            // start. For example, with operations [B, A] and disparadores [A, B], A matches at
-            // n=1, then B matches at n=0.
+            // start, skipping the operations already taken. For example, with operations [B, A]
+            // and disparadores [A, B], A matches at n=1, then B matches at n=0.
             while (disparadoresRestantes.Any() && n < disparadores.Length)
             {
                 var disparador = disparadoresRestantes[0];
-                if (disparador.SeDisparaPor(operaciones[n]))
+                if (!usadas[n] && disparador.SeDisparaPor(operaciones[n]))
                 {
                     // Remove deletes the first equal value, so duplicate disparadores are consumed
                     // one at a time.
                     disparadoresRestantes.Remove(disparador);
+                    usadas[n] = true;
                     n = 0;
                 }
                 else
@@ -258,7 +260,7 @@ namespace Dalrazo.Validaciones
             }
             // Las operaciones cubren todos los triggers
             if (disparadoresRestantes.Any()) return new Operaciones(p_operaciones, null);
-            // The whole window is consumed, even when one operation matches several disparadores.
+            // Each operation of the window covers exactly one disparador, so the whole window is consumed.
             var restantes = p_operaciones.Slice(disparadores.Length);
             var operacionesOrdenadas = OrdenaOperaciones(operaciones);
             var parches = generador(((TModelo)p_modelo), operacionesOrdenadas).ToArray();
@@ -274,11 +276,10 @@ namespace Dalrazo.Validaciones
                 for (int j = 0; j < disparadores.Length; j++)
                 {
                     var disparador = disparadores[j];
-                    if (disparador.SeDisparaPor(operacion))
+                    if (arreglo[j] == null && disparador.SeDisparaPor(operacion))
                     {
-                        // Each operation goes to the slot of the first disparador that accepts it.
-                        // If two operations fit the same disparador, the later one overwrites it
-                        // and another slot stays null.
+                        // Each operation goes to the slot of the first free disparador that accepts
+                        // it, the same one that it covered in Parchea.
                         arreglo[j] = operacion;
                         break;
                     }

@@ -73,7 +73,7 @@ namespace Dalrazo.Validaciones
 
         protected abstract bool EsValorValido(M p_modelo, int[] p_indices);
 
-        protected abstract bool AsignaValorValido(M p_modelo, int[] p_indices);
+        protected abstract bool AsignaValorValido(ref M p_modelo, int[] p_indices);
 
         /// <inheritdoc/>
         public bool Valida(ref M p_modelo, int[] p_indices, bool p_corrige, out IEnumerable<string> p_rutasDependientes)
@@ -91,7 +91,7 @@ namespace Dalrazo.Validaciones
             }
             // The result of the correction decides the outcome, and it only runs when p_corrige is
             // true.
-            return AsignaValorValido(p_modelo, p_indices);
+            return AsignaValorValido(ref p_modelo, p_indices);
         }
     }
 

@@ -24,6 +24,7 @@ namespace Dalrazo.Validaciones.Tests
                 for (int j = 0; j < casos.Length; j++)
                     Assert.Equal(i == j, casos[i].Item1.SeDisparaPor(casos[j].Item2));
             Assert.False(Disparador.Add("/lista/?/nombre").SeDisparaPor(JsonPatchOperacion.DesdeAdd(new("/lista/x/nombre"), 1)));
+            Assert.False(Disparador.Remove("/lista/?").SeDisparaPor(JsonPatchOperacion.DesdeRemove(new("/app/lista/3/extra"))));
         }
 
         [Fact]
@@ -31,6 +32,7 @@ namespace Dalrazo.Validaciones.Tests
         {
             Assert.False(Disparador.Move("/lista/?", "/otra/?").SeDisparaPor(JsonPatchOperacion.DesdeMove(new("/ajena/1"), new("/otra/2"))));
             Assert.False(Disparador.Copy("/lista/?", "/otra/?").SeDisparaPor(JsonPatchOperacion.DesdeCopy(new("/ajena/1"), new("/otra/2"))));
+            Assert.False(Disparador.Move("/lista/?", "/otra/?").SeDisparaPor(JsonPatchOperacion.DesdeMove(new("/app/lista/1"), new("/otra/2"))));
         }
     }
 
@@ -65,6 +67,12 @@ namespace Dalrazo.Validaciones.Tests
                 .Lanzan((m, ops) => ops.Select(o => Replace(o.Path)));
 
             Assert.Equal(new[] { "Replace /a/1", "Replace /b/1" }, Texto(parcheador.Parchea("m", Remove("/b/1"), Add("/a/1"))));
+            // Cada operación cubre un solo disparador aunque se dispare por varios
+            var solapados = Parcheador.Para<string>()
+                .Donde(Disparador.Add("/a/?")).Y(Disparador.Add("/a/1"))
+                .Lanzan((m, ops) => ops.Select(o => Replace(o.Path)));
+            Assert.Equal(new[] { "Replace /a/2", "Replace /a/1" }, Texto(solapados.Parchea("m", Add("/a/2"), Add("/a/1"))));
+            Assert.Null(solapados.Parchea("m", Add("/a/1"), Remove("/x")));
         }
 
         [Fact]

@@ -6,7 +6,10 @@ using Xunit;
 
 namespace Dalrazo.Validaciones.Tests
 {
-    public class Pedido
+    /// <summary>
+    /// Modelo por valor, las correcciones deben llegar al pedido de quien valida
+    /// </summary>
+    public struct Pedido
     {
         public int[] Cantidades { get; set; }
         public int Total { get; set; }
@@ -20,7 +23,7 @@ namespace Dalrazo.Validaciones.Tests
         public override string Ruta => "/Cantidades/?";
         protected override IEnumerable<string> DameRutasDependientes(int[] p_indices) => new[] { "/Total" };
         protected override bool EsValorValido(Pedido p_modelo, int[] p_indices) => p_modelo.Cantidades[p_indices[0]] >= 0;
-        protected override bool AsignaValorValido(Pedido p_modelo, int[] p_indices)
+        protected override bool AsignaValorValido(ref Pedido p_modelo, int[] p_indices)
         {
             p_modelo.Cantidades[p_indices[0]] = 0;
             return true;
@@ -35,7 +38,7 @@ namespace Dalrazo.Validaciones.Tests
         public override string Ruta => "/Total";
         protected override IEnumerable<string> DameRutasDependientes(int[] p_indices) => Array.Empty<string>();
         protected override bool EsValorValido(Pedido p_modelo, int[] p_indices) => p_modelo.Total == p_modelo.Cantidades.Sum();
-        protected override bool AsignaValorValido(Pedido p_modelo, int[] p_indices)
+        protected override bool AsignaValorValido(ref Pedido p_modelo, int[] p_indices)
         {
             p_modelo.Total = p_modelo.Cantidades.Sum();
             return true;
