@@ -188,7 +188,7 @@ namespace Dalrazo.Validaciones
             if (!disparador.SeDisparaPor(operacion)) return new Operaciones(p_operaciones, null);
             // Exactly one operation is consumed per successful call.
             var restante = p_operaciones.Slice(1);
-            var parches = generador(((TModelo)p_modelo), operacion).ToArray();
+            var parches = generador((TModelo)p_modelo, operacion).ToArray();
             return new Operaciones(restante, parches);
         }
     }
@@ -263,7 +263,7 @@ namespace Dalrazo.Validaciones
             // Each operation of the window covers exactly one disparador, so the whole window is consumed.
             var restantes = p_operaciones.Slice(disparadores.Length);
             var operacionesOrdenadas = OrdenaOperaciones(operaciones);
-            var parches = generador(((TModelo)p_modelo), operacionesOrdenadas).ToArray();
+            var parches = generador((TModelo)p_modelo, operacionesOrdenadas).ToArray();
             return new Operaciones(restantes, parches);
         }
 
