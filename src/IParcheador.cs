@@ -267,12 +267,12 @@ namespace Dalrazo.Validaciones
             return new Operaciones(restantes, parches);
         }
 
-        private JsonPatchOperacion[] OrdenaOperaciones(ReadOnlySpan<JsonPatchOperacion> v_operaciones)
+        private JsonPatchOperacion[] OrdenaOperaciones(ReadOnlySpan<JsonPatchOperacion> p_operaciones)
         {
-            var arreglo = new JsonPatchOperacion[v_operaciones.Length];
-            for (int i = 0; i < v_operaciones.Length; i++)
+            var arreglo = new JsonPatchOperacion[p_operaciones.Length];
+            for (int i = 0; i < p_operaciones.Length; i++)
             {
-                var operacion = v_operaciones[i];
+                var operacion = p_operaciones[i];
                 for (int j = 0; j < disparadores.Length; j++)
                 {
                     var disparador = disparadores[j];
@@ -309,10 +309,10 @@ namespace Dalrazo.Validaciones
             if (restantes == p_operaciones) return new Operaciones(restantes, parches); // No hay parches que aplicar
             // The recursion runs on the patch array, so it ends only when the generated patches
             // stop matching.
-            var (restantesDeParches, parches2) = Parchea(p_modelo, parches);// Solo busca los parches que sirven para mas parches
+            var (restantesDeParches, parchesDeParches) = Parchea(p_modelo, parches);// Solo busca los parches que sirven para mas parches
             // Follow-up patches are appended after the first-level patches, preserving the order
             // in which they were produced.
-            if(restantesDeParches != parches) parches = parches.Concat(parches2).ToArray();
+            if(restantesDeParches != parches) parches = parches.Concat(parchesDeParches).ToArray();
             return new Operaciones(restantes, parches);
         }
     }
