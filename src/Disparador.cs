@@ -1,5 +1,6 @@
 using Dalrazo.Jsons.Modelos;
 using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 namespace Dalrazo.Validaciones
@@ -106,6 +107,6 @@ namespace Dalrazo.Validaciones
         /// This wraps a single item in a one-element array so that it can be joined to other
         /// sequences with Concat.
         /// </summary>
-        public static System.Collections.Generic.IEnumerable<T> Yield<T>(this T p_item) => new[] { p_item };
+        public static IEnumerable<T> Yield<T>(this T p_item) => new[] { p_item };
     }
 }
