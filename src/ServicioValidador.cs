@@ -25,8 +25,8 @@ namespace Dalrazo.Validaciones
         /// <param name="p_ruta">Ruta, es parte de las JsonPatchOperacion</param>
         public bool Valida(ref M p_modelo, string p_ruta)
         {
-            // This throws ArgumentException when no validador or more than one validador matches
-            // the normalized path.
+            // This throws ArgumentException when no validador matches the normalized path, and
+            // InvalidOperationException when more than one does.
             var (validador, indices) = DameValidador(p_ruta);
             return Valida(validador, ref p_modelo, indices, false);
         }
