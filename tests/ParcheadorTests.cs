@@ -11,7 +11,7 @@ namespace Dalrazo.Validaciones.Tests
         [Fact]
         public void CadaDisparadorSeDisparaSoloPorSuTipoConCualquierIndice()
         {
-            var casos = new (Disparador, JsonPatchOperacion)[]
+            var casos = new (Disparador disparador, JsonPatchOperacion operacion)[]
             {
                 (Disparador.Add("/lista/?/nombre"), JsonPatchOperacion.DesdeAdd(new("/lista/12/nombre"), 1)),
                 (Disparador.Remove("/lista/?"), JsonPatchOperacion.DesdeRemove(new("/lista/0"))),
@@ -22,7 +22,7 @@ namespace Dalrazo.Validaciones.Tests
             };
             for (int i = 0; i < casos.Length; i++)
                 for (int j = 0; j < casos.Length; j++)
-                    Assert.Equal(i == j, casos[i].Item1.SeDisparaPor(casos[j].Item2));
+                    Assert.Equal(i == j, casos[i].disparador.SeDisparaPor(casos[j].operacion));
             Assert.False(Disparador.Add("/lista/?/nombre").SeDisparaPor(JsonPatchOperacion.DesdeAdd(new("/lista/x/nombre"), 1)));
             Assert.False(Disparador.Remove("/lista/?").SeDisparaPor(JsonPatchOperacion.DesdeRemove(new("/app/lista/3/extra"))));
         }
